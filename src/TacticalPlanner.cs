@@ -151,8 +151,9 @@ namespace Guerra2D
         }
         void HandleCanvasInput(Event e)
         {
-            // Clicks outside the canvas are left for the panel buttons and text fields.
-            if(!canvas.Contains(e.mousePosition))return;
+            // Clicks outside the canvas are left for the panel buttons and text fields; only the
+            // mouse-up that ends a drag is taken there.
+            if(!canvas.Contains(e.mousePosition) && !(drawing && e.type==EventType.MouseUp))return;
             if(e.type==EventType.MouseDown && e.button==0)
             {
                 if(tool==PlannerTool.Select){RemoveNearest(e.mousePosition);e.Use();return;}
