@@ -46,10 +46,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Where the group's next control starts.</summary>
+        static Vector2 Cursor(Group g) => new Vector2(g.rect.x + (g.horizontal ? g.used : 0), g.rect.y + (g.horizontal ? 0 : g.used));
+
         /// <summary>Takes the next w x h rect of the group and moves its cursor past it.</summary>
         static Rect Place(Group g, float w, float h)
         {
-            var r = new Rect(g.rect.x + (g.horizontal ? g.used : 0), g.rect.y + (g.horizontal ? 0 : g.used), w, h);
+            var r = new Rect(Cursor(g).x, Cursor(g).y, w, h);
             g.used += g.horizontal ? w : h;
             g.extent = Mathf.Max(g.extent, g.horizontal ? h : w);
             return r;
@@ -68,7 +71,7 @@ namespace UnityEngine
             Group p = groups.Peek();
             float width = Option(options, "Width") ?? (p.horizontal ? p.rect.width - p.used : p.rect.width);
             var g = new Group { horizontal = horizontal, height = Option(options, "Height") ?? 0 };
-            g.rect = new Rect(p.rect.x + (p.horizontal ? p.used : 0), p.rect.y + (p.horizontal ? 0 : p.used), width, g.height);
+            g.rect = new Rect(Cursor(p).x, Cursor(p).y, width, g.height);
             if (style != null && style != GUIStyle.none)
                 g.box = GUI.Record("Box", g.rect, GUI.color * GUI.backgroundColor, "");
             groups.Push(g);
