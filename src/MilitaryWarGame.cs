@@ -39,8 +39,8 @@ namespace Guerra2D
         private Texture2D whiteTexture;
 
         /// <summary>
-        /// Runs once after the first scene loads. The controller is created only when the active
-        /// scene is "RockDrill".
+        /// Runs after the first scene loads and after every later scene load. The controller is
+        /// created only when the active scene is "RockDrill".
         /// </summary>
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
         private static void Bootstrap()
@@ -55,6 +55,16 @@ namespace Guerra2D
 
             var host = new GameObject("Guerra 2D - Controlador");
             host.AddComponent<MilitaryWarGame>();
+        }
+
+        /// <summary>
+        /// The start-up hook runs only once per launch, so Bootstrap also listens for every later
+        /// scene load, such as a return from the menu.
+        /// </summary>
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+        private static void ListenForSceneLoads()
+        {
+            SceneManager.sceneLoaded += (scene, mode) => Bootstrap();
         }
 
         /// <summary>

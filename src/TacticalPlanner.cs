@@ -33,6 +33,10 @@ namespace Guerra2D
             if (FindFirstObjectByType<TacticalPlanner>() != null) return;
             new GameObject("War Game - Planeador Tático").AddComponent<TacticalPlanner>();
         }
+        // The start-up hook runs only once per launch, so every later scene load, such as a return
+        // from the menu, calls Bootstrap too.
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+        static void ListenForSceneLoads() => SceneManager.sceneLoaded += (scene, mode) => Bootstrap();
 
         /// <summary>
         /// The 1x1 white texture is tinted through GUI.color by every fill and line, so it must

@@ -26,12 +26,19 @@ namespace Guerra2D.Tests
         }
 
         [Fact]
-        public void OtherSceneMakesNeither()
+        public void OtherSceneMakesNeitherAndLaterLoadsMakeTheirGame()
         {
             var player = Game.Start("Menu");
             Assert.True(Object.FindFirstObjectByType<MilitaryWarGame>() == null);
             Assert.True(Object.FindFirstObjectByType<TacticalPlanner>() == null);
             Assert.Empty(player.Screen);
+
+            player.Load("RockDrill");
+            Assert.Single(player.Screen, d => d.Text == "GUERRA 2D");
+            player.Press("Voltar ao menu");
+            player.Load("WarGame");
+            Assert.Single(player.Screen, d => d.Text == "WAR GAME — PLANEADOR TÁTICO");
+            Assert.True(Object.FindFirstObjectByType<MilitaryWarGame>() == null);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace UnityEngine
                 ?.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad }
+    public enum RuntimeInitializeLoadType { BeforeSceneLoad, AfterSceneLoad }
 
     [System.AttributeUsage(System.AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : System.Attribute

@@ -16,17 +16,34 @@ namespace UnityEngine
         /// <summary>What the last Repaint drew.</summary>
         public IReadOnlyList<Drawn> Screen { get; private set; } = new List<Drawn>();
 
-        /// <summary>Starts the game: loads the scene, runs the start-up calls once, then repaints.</summary>
+        /// <summary>
+        /// Starts the game: runs the start-up calls made for before the first scene load, loads the scene,
+        /// runs those made for after it, then repaints.
+        /// </summary>
         public void Start(string scene)
         {
             GUIUtility.keyboardControl = 0;
+            StartUps(RuntimeInitializeLoadType.BeforeSceneLoad);
             SceneManager.LoadScene(scene);
             SceneManager.ApplyPendingLoad();
+            StartUps(RuntimeInitializeLoadType.AfterSceneLoad);
+            Repaint();
+        }
+
+        /// <summary>Loads another scene later on, as a menu of the host's would, then repaints.</summary>
+        public void Load(string scene)
+        {
+            SceneManager.LoadScene(scene);
+            SceneManager.ApplyPendingLoad();
+            Repaint();
+        }
+
+        void StartUps(RuntimeInitializeLoadType when)
+        {
             var startUps = game.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)));
+                .Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()?.loadType == when);
             foreach (var method in startUps)
                 method.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
-            Repaint();
         }
 
         public void Click(float x, float y)

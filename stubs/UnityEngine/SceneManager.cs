@@ -9,8 +9,13 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
     }
 
+    public enum LoadSceneMode { Single }
+
     public static class SceneManager
     {
+        /// <summary>Raised after each scene load, once its new scene is active.</summary>
+        public static event System.Action<Scene, LoadSceneMode> sceneLoaded;
+
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static Scene active;
         static string pending;
@@ -29,6 +34,7 @@ namespace UnityEngine.SceneManagement
                 Object.Destroy(obj);
             active = new Scene(pending);
             pending = null;
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
     }
 }
