@@ -23,6 +23,7 @@ namespace UnityEngine
         public void Start(string scene)
         {
             GUIUtility.keyboardControl = 0;
+            SceneManager.ForgetListeners();
             StartUps(RuntimeInitializeLoadType.BeforeSceneLoad);
             SceneManager.LoadScene(scene);
             SceneManager.ApplyPendingLoad();

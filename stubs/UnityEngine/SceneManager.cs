@@ -22,6 +22,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
 
+        /// <summary>A new launch starts with none of an earlier launch's listeners.</summary>
+        internal static void ForgetListeners() => sceneLoaded = null;
+
         /// <summary>Takes effect once the current event has been handled.</summary>
         public static void LoadScene(string sceneName) => pending = sceneName;
 
