@@ -413,7 +413,7 @@ namespace Guerra2D
 
         private bool IsUnitVisibleToActivePlayer(BattleUnit unit)
         {
-            // Regra pedida: as unidades de ambas as equipas aparecem sempre.
+            // As unidades de ambas as equipas aparecem sempre.
             return unit != null;
         }
 
