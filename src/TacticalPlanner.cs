@@ -29,7 +29,7 @@ namespace Guerra2D
         {
             // Only the scene named "WarGame" gets a planner, and the duplicate check below keeps
             // it to one instance.
-            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "WarGame") return;
+            if (SceneManager.GetActiveScene().name != "WarGame") return;
             if (FindFirstObjectByType<TacticalPlanner>() != null) return;
             new GameObject("War Game - Planeador Tático").AddComponent<TacticalPlanner>();
         }
